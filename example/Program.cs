@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using dorveno;
 using dorveno.wboglobal;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,7 +9,8 @@ using wbodungeonlist;
 
 /// <summary>
 /// The start: does the engine's part. It builds the selection scene, scrolls to the second dungeon
-/// and buys it, as a player's clicks would. The save lives in PlayerPrefs.path; a second start shows
+/// and buys it, as a player's clicks would, then plays wave 1 of that dungeon's level, giving the
+/// input that the level's missing dialogs and the player's shots would. The save lives in PlayerPrefs.path; a second start shows
 /// what the first one saved.
 /// </summary>
 public static class Program
@@ -24,7 +26,7 @@ public static class Program
         }
         Console.WriteLine("save: " + PlayerPrefs.path);
         scenes.MakeFactory();
-        scenes.BuildSelection();
+        GameObject selection = scenes.BuildSelection();
         Host.RunFrames(2);
         Console.WriteLine("gold cube label: " + GameObject.Find("goldcube").GetComponent<Text>().text + ", silver coins: " + GData.silvercoin);
         foreach (dungeonlist_item item in UnityEngine.Object.FindObjectsOfType<dungeonlist_item>())
@@ -42,5 +44,41 @@ public static class Program
         Host.RunFrames(1);
         Console.WriteLine("after buying: gold cubes " + GameObject.Find("goldcube").GetComponent<Text>().text + ", silver coins " + GData.silvercoin
             + ", buttons shown: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.name.StartsWith("btn")).Select(b => b.name)));
+    
+        UnityEngine.Object.Destroy(selection);
+        PlayLevel();
+    }
+
+    private static void PlayLevel()
+    {
+        EventManager events = Singleton<EventManager>.Instance;
+        events.AddListener<E_HideShowDlg_Beginwave>(e => Console.WriteLine("begin-wave dialog shown"));
+        events.AddListener<E_HideShowDlg_Endwave>(e => Console.WriteLine("end-wave dialog shown"));
+        events.AddListener<E_PlayerNearBase>(e => Console.WriteLine("player near base: " + e.near));
+        scenes.BuildLevel();
+        Host.RunFrames(1);
+        Console.WriteLine("level of " + StaticDb.Instance.dungeon[game.dungeonID].name.Value + ": mode " + game.Instance.gameMode + ", energy " + GData.energy
+            + ", pooled enemies " + game.enemyPool.Count + ", player at " + game.playerPosition);
+        Collider tank = game.mplayer.GetComponent<Collider>();
+        GameObject.Find("spawnpoint").SendMessage("OnTriggerExit", tank);
+        GameObject.Find("hidezone").SendMessage("OnTriggerEnter", tank);
+        Console.WriteLine("in the hide-from-radar zone, radar marker shown: " + game.mplayer.radarMarker.activeSelf);
+
+        events.TriggerEvent(new E_TrainingClose());
+        Console.WriteLine("training closed: mode " + game.Instance.gameMode);
+        events.TriggerEvent(new E_FirstWaveStart());
+        for (int second = 0; second < 30 && game.currentWave == 1; second++)
+        {
+            foreach (enemy e in game.Instance.allenemys.Where(e => e.gameObject.activeSelf).Distinct())
+            {
+                Console.WriteLine("t=" + Time.time.ToString("0.0") + " shot down " + e.name + " at " + e.transform.position + ", speed " + e.tankspeed);
+                Param hp = e.RoleParams.GetParam(EParamType.HP);
+                hp.m_iVal = 0;
+                e.RoleParams.SetParam(EParamType.HP, hp);
+            }
+            Host.RunFrames(50);
+        }
+        Console.WriteLine("wave cleared: current wave " + game.currentWave + ", saved progress " + GData.getDungeonProgress(game.dungeonID)
+            + ", rewards: " + game.Instance.reward_ingoldcube + " gold cubes, " + game.Instance.reward_insilvercoin + " silver coins, " + game.Instance.reward_inenergy + " energy");
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using dorveno;
 using LevelObjects;
 using UnityEngine;
 using UnityEngine.UI;
@@ -39,8 +40,56 @@ public static class scenes
         {
             factory.m_dungeonSprites[id] = Make("picture" + id, prefabs, typeof(Image)).transform;
         }
+        factory.m_tanks = new TankView[StaticDb.Instance.vehicle.Count + 1];
+        foreach (long id in StaticDb.Instance.vehicle.Keys)
+        {
+            factory.m_tanks[id] = Make("tankview" + id, prefabs, typeof(TankView)).GetComponent<TankView>();
+        }
+        factory.m_objects = new[] { Tank("player", prefabs, typeof(player)), Tank("enemy", prefabs, typeof(enemy)) };
+        factory.m_objects[0].GetComponent<player>().vehicleID = 1;
+        factory.m_objects[0].GetComponent<player>().explosionEffect = Make("explosion", prefabs).transform;
         go.SetActive(true);
         return factory;
+    }
+
+    private static Transform Tank(string name, Transform parent, Type script)
+    {
+        GameObject go = Make(name, parent, script, typeof(BoxCollider));
+        go.GetComponent<tankobject>().radarMarker = Make("radarmarker", go.transform);
+        return go.transform;
+    }
+
+    /// <summary>
+    /// The level of GData.selectedDungeonDBID: a 20 x 20 map of 2-unit cells with a few blocked
+    /// ones, the base with the player's spawn point, two bot spawn points and a hide-from-radar zone.
+    /// </summary>
+    public static GameObject BuildLevel()
+    {
+        GameObject root = Make("level", null);
+        root.SetActive(false);
+        Make("shadow_container", root.transform);
+        Make("spawnpoint", root.transform, typeof(spawnpoint), typeof(BoxCollider)).transform.position = new Vector3(10, 0, 10);
+        Make("MiniMap", root.transform, typeof(UI.MiniMap.View));
+        Make("Canvas", root.transform, typeof(Canvas));
+        Map map = Make("Map", root.transform, typeof(Map)).GetComponent<Map>();
+        map.width = 20;
+        map.height = 20;
+        map.cellSize = 2;
+        map.blockedCells = new[] { new Vector2(5, 5), new Vector2(5, 6), new Vector2(6, 5) };
+        Make("base", root.transform, typeof(playerbase)).transform.position = new Vector3(8, 0, 8);
+        GameObject spawn1 = Make("botspawn1", root.transform, typeof(BotSpawnPoint));
+        spawn1.GetComponent<BotSpawnPoint>().allowedWaves = new[] { 1, 3, 5, 6, 8, 10 };
+        spawn1.transform.position = new Vector3(30, 0, 30);
+        GameObject spawn2 = Make("botspawn2", root.transform, typeof(BotSpawnPoint));
+        spawn2.GetComponent<BotSpawnPoint>().allowedWaves = new[] { 1, 2, 4, 7, 9 };
+        spawn2.transform.position = new Vector3(6, 0, 34);
+        Make("hidezone", root.transform, typeof(hidefromradar)).transform.position = new Vector3(20, 0, 4);
+        Transform prefabs = Make("prefabs", root.transform).transform;
+        prefabs.gameObject.SetActive(false);
+        Make("level", root.transform, typeof(game)).GetComponent<game>().m_destructablePoolPerf =
+            Make("destructiblepool", prefabs, typeof(DestructibleEnvPoolObj)).GetComponent<DestructibleEnvPoolObj>();
+        root.SetActive(true);
+        return root;
     }
 
     public static GameObject BuildSelection()

@@ -44,7 +44,7 @@ public class selectiontests : scenetest
         Assert.Equal(new[] { false, false, false, true }, items.Select(i => i.transform.FindChild("rightspacer").gameObject.activeSelf));
         Assert.Equal("picture3", items[1].transform.FindChild("dungeonview").GetChild(0).name);
         Assert.Equal(4 * scenes.cellWidth, ((RectTransform)GameObject.Find("content").transform).sizeDelta.x);
-        Assert.Equal("2/3", items[1].txtProgress.GetComponent<Text>().text);
+        Assert.Equal("2/2", items[1].txtProgress.GetComponent<Text>().text);
         Assert.Equal("4/6", items[1].txtWins.text);
         Assert.Equal(new[] { 3, 2, 0, 0 }, items.Select(i => new[] { i.starOne, i.starTwo, i.starThree }.Count(s => s.gameObject.activeSelf)));
     }

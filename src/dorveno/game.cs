@@ -25,8 +25,8 @@ namespace dorveno
 
         /// <summary>
         /// Adds a component of the same runtime type to target and copies every public instance and
-        /// static property value into it. A property named rect is skipped and keeps the new
-        /// component's value.
+        /// static property value that can be written into it. Read-only properties and a property
+        /// named rect are skipped and keep the new component's value.
         /// </summary>
         public static void CopyComponent(Component component, GameObject target)
         {
@@ -35,7 +35,7 @@ namespace dorveno
             PropertyInfo[] properties = type.GetProperties(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public);
             foreach (PropertyInfo property in properties)
             {
-                if (property.Name == "rect")
+                if (property.Name == "rect" || !property.CanWrite)
                     continue;
                 property.SetValue(target.GetComponent(type), property.GetValue(component, null), null);
             }
@@ -746,6 +746,7 @@ namespace dorveno
                     enemy en = t.GetComponent<enemy>();
                     TankView tv = Instantiate(Factory.Instance.m_tanks[key.Key], shadowParent) as TankView;
                     en.FirstInit(key.Key, tv);
+                    key.Value.tankmodels.Add(tv);
                     enemyPool.Add(en);
                 }
             }

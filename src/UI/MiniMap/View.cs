@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace UI.MiniMap
+{
+    public class View : MonoBehaviour
+    {
+    }
+}

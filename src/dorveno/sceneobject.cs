@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace dorveno
+{
+    public class sceneobject : MonoBehaviour
+    {
+    }
+}
