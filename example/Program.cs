@@ -10,7 +10,7 @@ using wbodungeonlist;
 /// <summary>
 /// The start: does the engine's part. It builds the selection scene, scrolls to the second dungeon
 /// and buys it, as a player's clicks would, then plays wave 1 of that dungeon's level, giving the
-/// input that the level's missing dialogs and the player's shots would. The save lives in PlayerPrefs.path; a second start shows
+/// input that the level's missing dialogs and the player's shots would, and shops at the home base. The save lives in PlayerPrefs.path; a second start shows
 /// what the first one saved.
 /// </summary>
 public static class Program
@@ -72,13 +72,45 @@ public static class Program
             foreach (enemy e in game.Instance.allenemys.Where(e => e.gameObject.activeSelf).Distinct())
             {
                 Console.WriteLine("t=" + Time.time.ToString("0.0") + " shot down " + e.name + " at " + e.transform.position + ", speed " + e.tankspeed);
-                Param hp = e.RoleParams.GetParam(EParamType.HP);
-                hp.m_iVal = 0;
-                e.RoleParams.SetParam(EParamType.HP, hp);
+                SetHP(e, 0);
             }
             Host.RunFrames(50);
         }
         Console.WriteLine("wave cleared: current wave " + game.currentWave + ", saved progress " + GData.getDungeonProgress(game.dungeonID)
             + ", rewards: " + game.Instance.reward_ingoldcube + " gold cubes, " + game.Instance.reward_insilvercoin + " silver coins, " + game.Instance.reward_inenergy + " energy");
+        ShopAtTheBase();
+    }
+
+    private static void ShopAtTheBase()
+    {
+        SetHP(game.mplayer, 120);
+        Singleton<EventManager>.Instance.TriggerEvent(new E_HideShowDlg_Homebase(true));
+        Host.RunFrames(1);
+        homebasedlg shop = UnityEngine.Object.FindObjectOfType<homebasedlg>();
+        PrintShop("shop opened, time scale " + Time.timeScale, shop);
+        shop.onbtnWeapon_Click();
+        shop.onbtnRevive_Click();
+        PrintShop("bought a weapon upgrade and a revive", shop);
+        Host.RunFrames(50 * 30);
+        PrintShop("30 s later", shop);
+        Singleton<EventManager>.Instance.TriggerEvent(new E_HideShowDlg_Homebase(false));
+        Console.WriteLine("shop closed: shown " + shop.gameObject.activeSelf + ", time scale " + Time.timeScale);
+    }
+
+    private static void PrintShop(string when, homebasedlg shop)
+    {
+        Console.WriteLine(when + ": gold cubes " + GData.goldcube + ", silver coins " + GData.silvercoin + ", player damage "
+            + game.mplayer.RoleParams.GetParam(EParamType.DAMAGE).m_iVal + ", HP " + game.mplayer.RoleParams.GetParam(EParamType.HP).m_iVal);
+        foreach (Button b in shop.gameObject.GetComponentsInChildren<Button>())
+        {
+            Console.WriteLine("  " + b.name + (b.interactable ? "" : " (disabled)") + ": " + string.Join(" ", b.gameObject.GetComponentsInChildren<Text>().Where(t => t.text != null).Select(t => t.name + "=" + t.text)));
+        }
+    }
+
+    private static void SetHP(tankobject tank, int hp)
+    {
+        Param p = tank.RoleParams.GetParam(EParamType.HP);
+        p.m_iVal = hp;
+        tank.RoleParams.SetParam(EParamType.HP, p);
     }
 }

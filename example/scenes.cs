@@ -61,7 +61,8 @@ public static class scenes
 
     /// <summary>
     /// The level of GData.selectedDungeonDBID: a 20 x 20 map of 2-unit cells with a few blocked
-    /// ones, the base with the player's spawn point, two bot spawn points and a hide-from-radar zone.
+    /// ones, the base with the player's spawn point, two bot spawn points, a hide-from-radar zone and
+    /// the home base shop dialog.
     /// </summary>
     public static GameObject BuildLevel()
     {
@@ -84,6 +85,7 @@ public static class scenes
         spawn2.GetComponent<BotSpawnPoint>().allowedWaves = new[] { 1, 2, 4, 7, 9 };
         spawn2.transform.position = new Vector3(6, 0, 34);
         Make("hidezone", root.transform, typeof(hidefromradar)).transform.position = new Vector3(20, 0, 4);
+        BuildShop(root.transform);
         Transform prefabs = Make("prefabs", root.transform).transform;
         prefabs.gameObject.SetActive(false);
         Make("level", root.transform, typeof(game)).GetComponent<game>().m_destructablePoolPerf =
@@ -135,5 +137,33 @@ public static class scenes
         };
         root.SetActive(true);
         return root;
+    }
+
+    /// <summary>
+    /// The shop dialog starts active. Each item's button holds its price labels under "price";
+    /// the random effect's button also holds one "result" child per outcome.
+    /// </summary>
+    private static void BuildShop(Transform parent)
+    {
+        GameObject dlg = Make("homebase", parent, typeof(homebasedlg));
+        homebasedlg shop = dlg.GetComponent<homebasedlg>();
+        foreach (string item in new[] { "Revive", "Weapon", "Body", "RandomEffect" })
+        {
+            GameObject button = Make("btn" + item, dlg.transform, typeof(Button));
+            typeof(homebasedlg).GetField("btn" + item).SetValue(shop, button);
+            Transform price = Make("price", button.transform).transform;
+            foreach (string currency in new[] { "inGC", "inSC" })
+            {
+                typeof(homebasedlg).GetField(item + "Price_" + currency).SetValue(shop, Make(currency, price, typeof(Text)));
+            }
+            Make("TextUpgrade", button.transform, typeof(Text));
+        }
+        shop.ReviveTimer = Make("ReviveTimer", shop.btnRevive.transform, typeof(Text));
+        shop.ReviveTimer.SetActive(false);
+        Transform result = Make("result", shop.btnRandomEffect.transform).transform;
+        foreach (string effect in new[] { "?", "goublegun", "goublemoney", "goublespeed", "goublespeedgun", "enemyslow", "revive" })
+        {
+            Make(effect, result);
+        }
     }
 }

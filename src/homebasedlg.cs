@@ -411,6 +411,8 @@ public class homebasedlg : MonoBehaviour
 	
 	public void onbtnRandomEffect_Click()
 	{	
+		m_tmpprice = dorveno.game.getPriceByName("random_effect");
+        if (dorveno.wboglobal.GData.isEnoughGoldCubes (m_tmpprice.price_ingoldcube.Value) && dorveno.wboglobal.GData.isEnoughSilverCoins (m_tmpprice.price_insilvercoin.Value)) {
 
         // The upper bound is exclusive, so this gives 0..5, six equally likely outcomes. Timed
         // effects last 60, and REVIVE gets 0.
@@ -437,9 +439,6 @@ public class homebasedlg : MonoBehaviour
             break;
         }
 
-
-		m_tmpprice = dorveno.game.getPriceByName("random_effect");
-        if (dorveno.wboglobal.GData.isEnoughGoldCubes (m_tmpprice.price_ingoldcube.Value) && dorveno.wboglobal.GData.isEnoughSilverCoins (m_tmpprice.price_insilvercoin.Value)) {
 
             dorveno.wboglobal.GData.RemoveGoldCubes (m_tmpprice.price_ingoldcube.Value);
             dorveno.wboglobal.GData.RemoveSilverCoins (m_tmpprice.price_insilvercoin.Value);
