@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using dorveno.wboglobal;
 using UnityEngine;
 using UnityEngine.Advertisements;
@@ -8,13 +9,15 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts from an empty engine and a save file of its own, never the player's.
+/// Each test starts from an empty engine, no event listeners and a save file of its own, never the
+/// player's.
 /// </summary>
 public abstract class scenetest : IDisposable
 {
     protected scenetest()
     {
         Host.Reset();
+        typeof(Singleton<EventManager>).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "tanktest-" + Guid.NewGuid() + ".txt");
         Advertisement.testVideoReady = false;
         GData.selectedDungeonID = 0;
