@@ -49,18 +49,9 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
                 {
-                    object v = f.GetValue(c);
-                    Object o = v as Object;
+                    Object o = f.GetValue(c) as Object;
                     if ((object)o != null && map.ContainsKey(o))
                         f.SetValue(c, map[o]);
-                    Object[] arr = v as Object[];
-                    if (arr != null && arr.Any(e => (object)e != null && map.ContainsKey(e)))
-                    {
-                        Array a = Array.CreateInstance(arr.GetType().GetElementType(), arr.Length);
-                        for (int i = 0; i < arr.Length; i++)
-                            a.SetValue((object)arr[i] != null && map.ContainsKey(arr[i]) ? map[arr[i]] : arr[i], i);
-                        f.SetValue(c, a);
-                    }
                 }
             }
             if (position.HasValue) copy.transform.localPosition = position.Value;
