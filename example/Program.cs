@@ -10,8 +10,8 @@ using wbodungeonlist;
 /// <summary>
 /// The start: does the engine's part. It builds the selection scene, scrolls to the second dungeon
 /// and buys it, as a player's clicks would, then plays wave 1 of that dungeon's level, giving the
-/// input that the level's missing dialogs and the player's shots would, and shops at the home base. The save lives in PlayerPrefs.path; a second start shows
-/// what the first one saved.
+/// input that the level's missing dialogs and the player's shots would, and shops at the home base.
+/// The save lives in PlayerPrefs.path; a second start shows what the first one saved.
 /// </summary>
 public static class Program
 {
@@ -44,7 +44,7 @@ public static class Program
         Host.RunFrames(1);
         Console.WriteLine("after buying: gold cubes " + GameObject.Find("goldcube").GetComponent<Text>().text + ", silver coins " + GData.silvercoin
             + ", buttons shown: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.name.StartsWith("btn")).Select(b => b.name)));
-    
+
         UnityEngine.Object.Destroy(selection);
         PlayLevel();
     }
@@ -72,7 +72,7 @@ public static class Program
             foreach (enemy e in game.Instance.allenemys.Where(e => e.gameObject.activeSelf).Distinct())
             {
                 Console.WriteLine("t=" + Time.time.ToString("0.0") + " shot down " + e.name + " at " + e.transform.position + ", speed " + e.tankspeed);
-                SetHP(e, 0);
+                scenes.SetHP(e, 0);
             }
             Host.RunFrames(50);
         }
@@ -83,7 +83,7 @@ public static class Program
 
     private static void ShopAtTheBase()
     {
-        SetHP(game.mplayer, 120);
+        scenes.SetHP(game.mplayer, 120);
         Singleton<EventManager>.Instance.TriggerEvent(new E_HideShowDlg_Homebase(true));
         Host.RunFrames(1);
         homebasedlg shop = UnityEngine.Object.FindObjectOfType<homebasedlg>();
@@ -105,12 +105,5 @@ public static class Program
         {
             Console.WriteLine("  " + b.name + (b.interactable ? "" : " (disabled)") + ": " + string.Join(" ", b.gameObject.GetComponentsInChildren<Text>().Where(t => t.text != null).Select(t => t.name + "=" + t.text)));
         }
-    }
-
-    private static void SetHP(tankobject tank, int hp)
-    {
-        Param p = tank.RoleParams.GetParam(EParamType.HP);
-        p.m_iVal = hp;
-        tank.RoleParams.SetParam(EParamType.HP, p);
     }
 }

@@ -14,6 +14,16 @@ public static class scenes
 {
     public const float cellWidth = 300;
 
+    /// <summary>
+    /// Sets a tank's HP, as shots would.
+    /// </summary>
+    public static void SetHP(tankobject tank, int hp)
+    {
+        Param p = tank.RoleParams.GetParam(EParamType.HP);
+        p.m_iVal = hp;
+        tank.RoleParams.SetParam(EParamType.HP, p);
+    }
+
     public static GameObject Make(string name, Transform parent, params Type[] components)
     {
         GameObject go = new GameObject(name, typeof(RectTransform));

@@ -37,13 +37,6 @@ public class leveltests : scenetest
         return game.enemyPool.Where(e => e.gameObject.activeSelf).ToArray();
     }
 
-    private static void SetHP(tankobject t, int hp)
-    {
-        Param p = t.RoleParams.GetParam(EParamType.HP);
-        p.m_iVal = hp;
-        t.RoleParams.SetParam(EParamType.HP, p);
-    }
-
     [Fact]
     public void LevelStartsTheSelectedDungeonWithItsPlayerGridPoolAndTraining()
     {
@@ -98,7 +91,7 @@ public class leveltests : scenetest
         Assert.Equal(2, Alive().Count(e => e.vehicleID == 1));
         Assert.Single(Alive(), e => e.vehicleID == 3);
 
-        SetHP(tank, 0);
+        scenes.SetHP(tank, 0);
         Host.RunFrames(1);
         Assert.True(tank.isdeath);
         Assert.False(tank.gameObject.activeSelf);
@@ -106,7 +99,7 @@ public class leveltests : scenetest
         Host.RunFrames(50);
         Assert.Equal(3, Alive().Length);
         foreach (enemy e in Alive())
-            SetHP(e, 0);
+            scenes.SetHP(e, 0);
         Host.RunFrames(5);
         Assert.Equal(1, game.currentWave);
         Host.RunFrames(50);
@@ -134,7 +127,7 @@ public class leveltests : scenetest
         for (int i = 0; i < 5; i++)
         {
             foreach (enemy e in Alive())
-                SetHP(e, 0);
+                scenes.SetHP(e, 0);
             Host.RunFrames(50);
         }
         Assert.Equal(2, game.currentWave);
@@ -161,7 +154,7 @@ public class leveltests : scenetest
     {
         game g = Start();
         game.mplayer.transform.position = new Vector3(4, 0, 6);
-        SetHP(game.mplayer, 0);
+        scenes.SetHP(game.mplayer, 0);
         Host.RunFrames(1);
         Assert.Equal(0f, game.playerHPprogress);
         Assert.False(game.mplayer.gameObject.activeSelf);
@@ -185,7 +178,7 @@ public class leveltests : scenetest
     public void LevelTracksThePlayersHealthPositionAndMoves()
     {
         Start();
-        SetHP(game.mplayer, 150);
+        scenes.SetHP(game.mplayer, 150);
         game.mplayer.transform.position = new Vector3(3, 0, 4);
         Host.RunFrames(1);
         Assert.Equal(0.5f, game.playerHPprogress);

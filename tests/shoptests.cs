@@ -100,9 +100,7 @@ public class shoptests : scenetest
     public void PaidReviveRestoresTheParamsThenCoolsDown()
     {
         ShowSecondTime(3, 100);
-        Param hp = Player(EParamType.HP);
-        hp.m_iVal = 40;
-        game.mplayer.RoleParams.SetParam(EParamType.HP, hp);
+        scenes.SetHP(game.mplayer, 40);
         float clicked = game.Instance.independentTimer;
         m_shop.onbtnRevive_Click();
         Assert.Equal(300, Player(EParamType.HP).m_iVal);
