@@ -72,19 +72,19 @@ public class homebasedlg : MonoBehaviour
 
 	public static bool isActive{get; set;}
 
+	// Every button starts enabled. Start runs only after the first showing's OnEnable has checked
+	// what the player can pay, so it must not enable them again.
 	void Awake(){
-
+		btnRevive.GetComponent<UnityEngine.UI.Button>().interactable = true;
+		btnWeapon.GetComponent<UnityEngine.UI.Button>().interactable = true;
+		btnBody.GetComponent<UnityEngine.UI.Button>().interactable = true;
+		btnRandomEffect.GetComponent<UnityEngine.UI.Button>().interactable = true;
 	}
 	// Use this for initialization
 	void Start ()
     {
 		// Seeding with the current timer means no revive cooldown is pending at start.
 		reviveUseTime = dorveno.game.Instance.independentTimer;
-
-		btnRevive.GetComponent<UnityEngine.UI.Button>().interactable = true;
-		btnWeapon.GetComponent<UnityEngine.UI.Button>().interactable = true;
-		btnBody.GetComponent<UnityEngine.UI.Button>().interactable = true;
-		btnRandomEffect.GetComponent<UnityEngine.UI.Button>().interactable = true;
 
 		m_tmpprice = dorveno.game.getPriceByName("revive");
         // A price of zero or less hides that currency's label, so an item can show one label, both
@@ -298,7 +298,8 @@ public class homebasedlg : MonoBehaviour
     }
 	/// <summary>
 	/// A disabled revive button is treated as cooling down. It shows the whole seconds left, and
-	/// once the timer reaches reviveUseTime it is re-enabled and its price shown again.
+	/// once the timer reaches reviveUseTime its price is shown again and it is re-enabled if the
+	/// player can pay.
 	/// </summary>
 	void onChangeTimer()
 	{
@@ -311,7 +312,8 @@ public class homebasedlg : MonoBehaviour
 			}
             else
             {
-				btnRevive.GetComponent<UnityEngine.UI.Button>().interactable = true;
+				m_tmpprice = dorveno.game.getPriceByName("revive");
+				btnRevive.GetComponent<UnityEngine.UI.Button>().interactable = dorveno.wboglobal.GData.isEnoughGoldCubes (m_tmpprice.price_ingoldcube.Value) && dorveno.wboglobal.GData.isEnoughSilverCoins (m_tmpprice.price_insilvercoin.Value);
 				ReviveTimer.SetActive(false);
 				btnRevive.transform.FindChild("price").gameObject.SetActive(true);
 			}

@@ -6,6 +6,7 @@ using dorveno;
 using dorveno.Interactors;
 using dorveno.wboglobal;
 using LevelObjects;
+using StaticData;
 using UnityEngine;
 using Xunit;
 
@@ -119,6 +120,40 @@ public class leveltests : scenetest
     }
 
     [Fact]
+    public void RowsOfOneVehicleInAWavePoolTheirLimitsTogether()
+    {
+        StaticDb.Instance.waves[3].number = new dbfield<int>(1);
+        Start();
+        Assert.Equal(new[] { 1, 1, 1, 1, 3 }, game.enemyPool.Select(e => e.vehicleID));
+        Singleton<EventManager>.Instance.TriggerEvent(new E_FirstWaveStart());
+        Host.RunFrames(60);
+        Assert.Equal(5, Alive().Length);
+    }
+
+    [Fact]
+    public void WaveIsNotClearedWhileARowHasEnemiesLeftToSpawn()
+    {
+        StaticDb.Instance.waves[1].spawntimer = new dbfield<int>(3);
+        Start();
+        Singleton<EventManager>.Instance.TriggerEvent(new E_FirstWaveStart());
+        foreach (enemy e in Alive())
+            scenes.SetHP(e, 0);
+        Host.RunFrames(60);
+        Assert.Equal(1, game.currentWave);
+        Assert.Empty(m_events);
+        Host.RunFrames(100);
+        Assert.Single(Alive());
+        for (int i = 0; i < 8; i++)
+        {
+            foreach (enemy e in Alive())
+                scenes.SetHP(e, 0);
+            Host.RunFrames(50);
+        }
+        Assert.Equal(2, game.currentWave);
+        Assert.IsType<E_HideShowDlg_Endwave>(Assert.Single(m_events));
+    }
+
+    [Fact]
     public void ClearingAnEarlierWaveLeavesHigherProgressAlone()
     {
         GData.setDungeonProgress(3, 2);
@@ -183,7 +218,7 @@ public class leveltests : scenetest
         Host.RunFrames(1);
         Assert.Equal(0.5f, game.playerHPprogress);
         Assert.Equal(new Vector3(3, 0, 4), game.playerPosition);
-        Assert.Equal(new Vector2(2, 2), game.playerOnMapPosition);
+        Assert.Equal(new Vector2(1, 2), game.playerOnMapPosition);
         Assert.Equal(new Vector3(-7, 0, -6), game.playerMoveVector);
         Host.RunFrames(1);
         Assert.Equal(Vector3.zero, game.playerMoveVector);

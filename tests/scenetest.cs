@@ -9,8 +9,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts from an empty engine, no event listeners and a save file of its own, never the
-/// player's.
+/// Each test starts from an empty engine, no event listeners, freshly loaded static data and a save
+/// file of its own, never the player's.
 /// </summary>
 public abstract class scenetest : IDisposable
 {
@@ -18,6 +18,7 @@ public abstract class scenetest : IDisposable
     {
         Host.Reset();
         typeof(Singleton<EventManager>).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(StaticDb).GetField("m_data", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "tanktest-" + Guid.NewGuid() + ".txt");
         Advertisement.testVideoReady = false;
         GData.selectedDungeonID = 0;

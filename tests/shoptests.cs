@@ -24,8 +24,7 @@ public class shoptests : scenetest
     }
 
     /// <summary>
-    /// The first showing runs Start, which enables every button; the second checks what the
-    /// player can pay.
+    /// Shows the dialog once, then again after setting what the player can pay.
     /// </summary>
     private void ShowSecondTime(int goldcube, int silvercoin)
     {
@@ -86,8 +85,13 @@ public class shoptests : scenetest
     }
 
     [Fact]
-    public void LaterShowingsEnableOnlyWhatThePlayerCanPay()
+    public void EachShowingEnablesOnlyWhatThePlayerCanPay()
     {
+        GData.goldcube = 0;
+        GData.silvercoin = 99;
+        Show(true);
+        Assert.Equal(new[] { false, false, false, false }, Interactable(m_shop.btnRevive, m_shop.btnWeapon, m_shop.btnBody, m_shop.btnRandomEffect));
+        Show(false);
         ShowSecondTime(1, 100);
         Assert.Equal(new[] { false, true, true, true }, Interactable(m_shop.btnRevive, m_shop.btnWeapon, m_shop.btnBody, m_shop.btnRandomEffect));
         Assert.Equal(new[] { "?" }, ShownResults());
@@ -113,7 +117,7 @@ public class shoptests : scenetest
         m_shop.onbtnRevive_Click();
         AssertSaved(1, 50);
         Host.RunFrames(50 * 95);
-        Assert.Equal(new[] { true }, Interactable(m_shop.btnRevive));
+        Assert.Equal(new[] { false }, Interactable(m_shop.btnRevive));
         Assert.True(m_shop.btnRevive.transform.FindChild("price").gameObject.activeSelf);
         Assert.False(m_shop.ReviveTimer.activeSelf);
     }

@@ -358,7 +358,9 @@ namespace dorveno
 
         /// <summary>
         /// The first check comes one second in. StartCoroutine runs startWave up to its first
-        /// yield, so the first enemy is already in allenemys by then.
+        /// yield, so the first enemy is already in allenemys by then. The wave is cleared only once
+        /// every row has spawned all its enemies, which removes its currenemys entry, and none is
+        /// alive.
         /// </summary>
         private IEnumerator oneSecondGameTimer()
         {
@@ -373,7 +375,7 @@ namespace dorveno
                         iswar = true;
                     }
                 }
-                if (!iswar)
+                if (!iswar && currenemys.Count == 0)
                 {
                     // Saved progress only ever rises and is written only when it changes. It
                     // records the wave just cleared, before currentWave advances.
@@ -444,9 +446,9 @@ namespace dorveno
         void updatePosition(Vector3 currPos)
         {
             playerPosition = currPos;
-            // Cell index rounds up: with cellSize 2, x 3 gives 1.5, which becomes 2, and x 4 stays
-            // 2.
-            tmpV2.Set(Mathf.CeilToInt(currPos.x / map.cellSize), Mathf.CeilToInt(currPos.z / map.cellSize));
+            // Cell index rounds down, so cell index times cellSize is the cell's start: with
+            // cellSize 2, x 3 gives 1.5, which becomes 1, and x 4 gives 2.
+            tmpV2.Set(Mathf.FloorToInt(currPos.x / map.cellSize), Mathf.FloorToInt(currPos.z / map.cellSize));
             playerOnMapPosition = tmpV2;
         }
 
@@ -688,10 +690,10 @@ namespace dorveno
             }
             
             tankviewPool = new Dictionary<int, TankViewPoolItem>();
-            // Ordering by number puts rows of one wave next to each other, so rows of the same
-            // wave and vehicle merge below. Rows of one number all run together, so their limits
+            // Ordering by number, then vehicle, puts all rows of one wave and vehicle next to each
+            // other, so they merge below. Rows of one number all run together, so their limits
             // add up.
-            var arr = from wv in StaticDb.Instance.waves where wv.Value.dungeonid.Value == dungeonID orderby wv.Value.number.Value select wv;
+            var arr = from wv in StaticDb.Instance.waves where wv.Value.dungeonid.Value == dungeonID orderby wv.Value.number.Value, wv.Value.vehicleid.Value select wv;
 
             List<dbItem> dbitms = new List<dbItem>();
             dbItem item = new dbItem();
