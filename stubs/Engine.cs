@@ -29,12 +29,12 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null, null); }
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return Clone(original, null, position, rotation);
+            return (T)Clone(original, null, position, rotation);
         }
 
-        public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, null, null); }
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, null, null); }
 
         /// <summary>
         /// Copies the whole hierarchy with its components' public fields; a field that points inside

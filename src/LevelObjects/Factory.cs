@@ -58,7 +58,7 @@ namespace LevelObjects
 
         public Transform InstanceObject(string name, Vector3 position)
         {
-            Transform t = Instantiate(m_objects.First(o => o.name == name), position, new Quaternion(0, 0, 0, 1)) as Transform;
+            Transform t = Instantiate(m_objects.First(o => o.name == name), position, new Quaternion(0, 0, 0, 1));
             m_made.Add(t);
             return t;
         }
@@ -68,7 +68,7 @@ namespace LevelObjects
         /// </summary>
         public Transform SpawnEffect(Transform prefab, Vector3 position, Quaternion rotation, float seconds)
         {
-            Transform t = Instantiate(prefab, position, rotation) as Transform;
+            Transform t = Instantiate(prefab, position, rotation);
             m_made.Add(t);
             StartCoroutine(DestroyAfter(t, seconds));
             return t;

@@ -746,7 +746,7 @@ namespace dorveno
                     t.parent = shadowParent;
                     t.name = "enemy [VehicleID:" + key.Key + "] (pooled)";
                     enemy en = t.GetComponent<enemy>();
-                    TankView tv = Instantiate(Factory.Instance.m_tanks[key.Key], shadowParent) as TankView;
+                    TankView tv = Instantiate(Factory.Instance.m_tanks[key.Key], shadowParent);
                     en.FirstInit(key.Key, tv);
                     key.Value.tankmodels.Add(tv);
                     enemyPool.Add(en);

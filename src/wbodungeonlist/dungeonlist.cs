@@ -41,7 +41,7 @@ namespace wbodungeonlist
 			foreach(KeyValuePair<long, StaticData.dungeon> d in DungeonChanges) 
 			{
 				
-				Transform go = Instantiate(pb_dungeonitem, new Vector3(0,0 ,0), rot) as Transform;
+				Transform go = Instantiate(pb_dungeonitem, new Vector3(0,0 ,0), rot);
 				go.SetParent( go_content );
 				
 				go.position = new Vector3(pb_dungeonitem.position.x, pb_dungeonitem.position.y, 0);
