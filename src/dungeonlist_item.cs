@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine.UI;
 
 public class dungeonlist_item : MonoBehaviour
@@ -28,13 +27,10 @@ public class dungeonlist_item : MonoBehaviour
 	/// </summary>
 	int getWaveCount(int dungeon)
 	{
-		var waves = StaticDb.Instance.waves
-			.ToDictionary(v => v.Key, v => v.Value);
-		
-		System.Collections.Generic.List<int> nr = new System.Collections.Generic.List<int> ();
+		List<int> nr = new List<int> ();
 		int counter =0;
 		
-		foreach(KeyValuePair<long, StaticData.waves> d in waves)
+		foreach(KeyValuePair<long, StaticData.waves> d in StaticDb.Instance.waves)
 		{
 			if(d.Value.dungeonid.Value == dungeon)
 			{

@@ -271,7 +271,6 @@ public class homebasedlg : MonoBehaviour
 					go.transform.GetChild(i).gameObject.SetActive(true);
 				}
 			}
-			go = null;
 		}
 		
 	}

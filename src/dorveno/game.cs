@@ -120,7 +120,7 @@ namespace dorveno
         public Dictionary<int, List<enemy>> currenemys { get; private set; }
 
         public bonus[] currbonuses { get; private set; }
-        //
+
         public static player mplayer;
 
         public static int enemyCount;
@@ -461,11 +461,6 @@ namespace dorveno
 
         public bool basedie { get; set; }
 
-
-
-
-
-
         public void AddReward(int gcube, int scoin, int energy)
         {
             reward_insilvercoin += scoin;
@@ -614,8 +609,7 @@ namespace dorveno
             allenemys = new List<enemy>();
             currenemys = new Dictionary<int, List<enemy>>();
 
-            StaticData.dungeon curdungeon = null;
-            curdungeon = StaticDb.Instance.dungeon[dungeonID];
+            StaticData.dungeon curdungeon = StaticDb.Instance.dungeon[dungeonID];
             // Energy is reset before the dungeon's start energy is added, so energy never carries
             // over between levels.
             wboglobal.GData.ClearEnergy();
@@ -782,10 +776,9 @@ namespace dorveno
             Singleton<EventManager>.Instance.AddListener<E_TrainingClose>(this.Begin);
             Singleton<EventManager>.Instance.AddListener<E_FirstWaveStart>(this.firstwaveStart);
             Singleton<EventManager>.Instance.AddListener<E_WaveStart>(this.waveStart);
-            string evtname = "EnterDungeon";
             Dictionary<string, object> param = new Dictionary<string, object>();
             param.Add("name", StaticDb.Instance.dungeon[dungeonID].name.Value);
-            Analytics.CustomEvent(evtname, param);
+            Analytics.CustomEvent("EnterDungeon", param);
         }
 
         void OnDestroy()

@@ -41,11 +41,11 @@ namespace wbodungeonlist
 			foreach(KeyValuePair<long, StaticData.dungeon> d in DungeonChanges) 
 			{
 				
-				Transform go = Instantiate(pb_dungeonitem, new Vector3(0,0 ,0), rot);
+				Transform go = Instantiate(pb_dungeonitem, Vector3.zero, rot);
 				go.SetParent( go_content );
 				
 				go.position = new Vector3(pb_dungeonitem.position.x, pb_dungeonitem.position.y, 0);
-				go.GetComponent<RectTransform>().localPosition = new Vector3(0, 0, 0);
+				go.GetComponent<RectTransform>().localPosition = Vector3.zero;
 				go.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 				go.transform.localRotation = rot;
 				
@@ -70,9 +70,8 @@ namespace wbodungeonlist
 				
 				
 				
-				int id = d.Value.id.Value;
 				// m_dungeonSprites is indexed by dungeon id, so every shown id needs an entry.
-				Transform dungeonview = UnityEngine.Object.Instantiate<Transform>(LevelObjects.Factory.Instance.m_dungeonSprites[id]);
+				Transform dungeonview = UnityEngine.Object.Instantiate<Transform>(LevelObjects.Factory.Instance.m_dungeonSprites[d.Value.id.Value]);
 				dungeonview.transform.SetParent (go.FindChild("dungeonview").transform, false);
 				dungeonview.transform.SetAsFirstSibling();
 			}
