@@ -53,10 +53,10 @@ public class dungeonlist_item : MonoBehaviour
 		txtProgress.GetComponent<Text>().text = dorveno.wboglobal.GData.getDungeonProgress(elementDBID).ToString() +"/"+ getWaveCount(elementDBID).ToString();
 		
 		var dungWins = dorveno.wboglobal.GData.getDungeonWins(elementDBID);
-		var dungWNU = StaticDb.Instance.dungeon[elementDBID].wins_fornextunlock.Value;
-		txtWins.text = dungWins + "/" + dungWNU;
+		var dungWinsForUnlock = StaticDb.Instance.dungeon[elementDBID].wins_fornextunlock.Value;
+		txtWins.text = dungWins + "/" + dungWinsForUnlock;
 		
-		var starCount =  dorveno.wboglobal.GData.getStarCount(dungWins, dungWNU);
+		var starCount =  dorveno.wboglobal.GData.getStarCount(dungWins, dungWinsForUnlock);
 		
 		// All stars are hidden first, then up to three are shown. A count above three still shows
 		// three.

@@ -281,7 +281,7 @@ public class homebasedlg : MonoBehaviour
 		StopCoroutine (SecondTimer ());
 
 	}
-	float lastIT = 0.0f;
+	float lastIndependentTimer = 0.0f;
 
 	/// <summary>
 	/// Refreshes the dialog only when independentTimer changes, so frames where the timer has not
@@ -289,10 +289,10 @@ public class homebasedlg : MonoBehaviour
 	/// </summary>
 	void FixedUpdate()
 	{
-        if (lastIT != dorveno.game.Instance.independentTimer)
+        if (lastIndependentTimer != dorveno.game.Instance.independentTimer)
         {
 			this.onChangeTimer ();
-			lastIT = dorveno.game.Instance.independentTimer;
+			lastIndependentTimer = dorveno.game.Instance.independentTimer;
         }
     }
 	/// <summary>

@@ -56,7 +56,7 @@ public class leveltests : scenetest
         Assert.Equal(new[] { 1, 1, 1, 3 }, game.enemyPool.Select(e => e.vehicleID));
         Assert.All(game.enemyPool, e => Assert.False(e.gameObject.activeSelf));
         Assert.Equal(3, game.tankviewPool[1].tankmodels.Distinct().Count());
-        Assert.NotNull(game.getFreeTVPI(3));
+        Assert.NotNull(game.getFreeTankView(3));
         Assert.Equal(game.GameMode.Training, g.gameMode);
         Assert.Contains("EnterDungeon name=Iron Pass", output.ToString());
     }
@@ -116,7 +116,7 @@ public class leveltests : scenetest
         Host.RunFrames(50);
         Assert.Equal(3, Alive().Length);
         Assert.Null(game.getFreeEnemy(1));
-        Assert.Null(game.getFreeTVPI(1));
+        Assert.Null(game.getFreeTankView(1));
     }
 
     [Fact]

@@ -796,7 +796,7 @@ namespace dorveno
         /// First inactive model for this vehicle. Null if every model is active or the id has no
         /// pool.
         /// </summary>
-        public static TankView getFreeTVPI(int dbID)
+        public static TankView getFreeTankView(int dbID)
         {
             if (tankviewPool.ContainsKey(dbID))
             {

@@ -33,12 +33,12 @@ namespace wbodungeonlist
 			
 			// Keeps dungeons flagged show_in_game in the selected season, ordered by highest
 			// sort_order first with ties broken by id.
-			var DungeonChanges = StaticDb.Instance.dungeon
+			var shownDungeons = StaticDb.Instance.dungeon
 				.Where(d => d.Value.show_in_game.Value > 0 && d.Value.season_id.Value.Equals(dorveno.wboglobal.GData.selectedSeasonDBID))
 				.OrderByDescending (d => d.Value.sort_order.Value).ThenBy(d => d.Value.id.Value)
 				.ToDictionary(v => v.Key, v => v.Value);
 			
-			foreach(KeyValuePair<long, StaticData.dungeon> d in DungeonChanges) 
+			foreach(KeyValuePair<long, StaticData.dungeon> d in shownDungeons) 
 			{
 				
 				Transform go = Instantiate(pb_dungeonitem, Vector3.zero, rot);
@@ -59,7 +59,7 @@ namespace wbodungeonlist
 				{
 					go.FindChild("leftspacer").gameObject.SetActive(false);
 				}
-				if(count < (DungeonChanges.Count -1) )
+				if(count < (shownDungeons.Count -1) )
 				{
 					go.FindChild("rightspacer").gameObject.SetActive(false);
 				}
